@@ -1,4 +1,3 @@
-using CrowdControl.Common;
 using ConnectorLib.JSON;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,6 @@
+namespace CrowdControl;
+
+// The link to the Crowd Control app.
+public class NetworkClient
+{
+}
