@@ -106,10 +106,10 @@ public class FreshWater : Effect
                 // This is sampled before CleanWater and TryAddWater change the state. Every
                 // container is cleaned and topped up, but only ones that were dirty or short by
                 // more than 0.01 count.
-                bool wasNotFull = lc.IsDirty || lc.WaterLevel < lc.MaxWaterLevel - 0.01f;
+                bool wasNotFresh = lc.IsDirty || lc.WaterLevel < lc.MaxWaterLevel - 0.01f;
                 lc.CleanWater();
                 lc.TryAddWater(lc.MaxWaterLevel);
-                if (wasNotFull) count++;
+                if (wasNotFresh) count++;
             }
             catch { }
         }
